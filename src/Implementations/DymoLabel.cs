@@ -1,0 +1,462 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using System.Text.RegularExpressions;
+using DYMO.CrossPlatform.Common;
+using DYMO.CrossPlatform.Common.Helpers;
+using DYMO.CrossPlatform.Common.Interfaces;
+using DYMO.LabelAPI;
+using DYMO.LabelAPI.Interfaces;
+using DYMO.LabelAPI.Public;
+using DYMO.LabelAPI.Skia;
+using DYMO.CrossPlatform.Common.ServiceLocator;
+using SkiaSharp;
+using BrareRel.Interfaces;
+using BrareRel.Model;
+
+namespace BrareRel.Implementations
+{
+    /// <summary>
+    /// Wraps one label; XMLContent is rebuilt after each load or edit so Save writes the current
+    /// state of the label.
+    /// </summary>
+    public class DymoLabel : IDymoLabel
+    {
+        internal ILabel<ILayoutManager> _instanceLabel;
+        private IFontFamilyProvider _provider;
+
+        private IFontFamilyProvider Provider
+        {
+            get
+            {
+                // Created lazily on first use and then cached for the life of this instance.
+                if (_provider == null)
+                {
+                    _provider = ServiceLocator.Instance.CreateTypeFromInterface<IFontFamilyProvider>();
+                }
+
+                return _provider;
+            }
+        }
+
+        public string XMLContent
+        {
+            get; set;
+        }
+
+        public byte[] Preview { get; set; }
+        /// <summary>
+        /// Backs LabelSharedInstance; it is created on first access with no locking, so two threads
+        /// calling at once could each create one.
+        /// </summary>
+        private static IDymoLabel _labelSharedInstance; 
+
+        [Obsolete("Instance property is deprecated. Please utilize LabelSharedInstance property or GetNewLabelInstance method instead.")]
+        public static IDymoLabel Instance => new DymoLabel();
+
+        public static IDymoLabel LabelSharedInstance
+        {
+            get
+            {
+                if(_labelSharedInstance == null)
+                {
+                    _labelSharedInstance = new DymoLabel();
+                }
+
+                return _labelSharedInstance;
+            }
+        }
+        
+
+        private DymoLabel()
+        {
+
+        }
+
+        public IDymoLabel GetNewLabelInstance ()
+        {
+            return new DymoLabel();
+        }
+
+        private byte [] CreateBitmapSourceFromLabel(ILabel<ILayoutManager> label)
+        {
+            // A fresh default resolution is used for every render, and the same one is given to
+            // the bitmap factory and to the renderer.
+            IResolution res = new global::DYMO.LabelAPI.Resolution();
+
+            RenderInfo renderinfo = new RenderInfo(null, true, false);
+
+            byte[] bitmapBytes = null;
+
+            // The cast assumes the factory returns a SkiaDYMOBitmap; any other type makes
+            // SkiaBitmap throw a NullReferenceException.
+            SKBitmap bitmap = (ServiceLocator.Instance.CreateTypeFromInterface<IBitmapFactory>().Create(label, res, false, false) as SkiaDYMOBitmap).SkiaBitmap;
+            SKCanvas dc = new SKCanvas(bitmap);
+            ILabelRenderer labelrenderer = LabelFactory.CreateRenderer(res);
+            labelrenderer.Label = label;
+
+            // Cleared to transparent so areas with no drawn objects stay see-through in the PNG.
+            dc.Clear(SKColors.Transparent);
+
+            renderinfo.DrawingContext = SkiaDrawingContextFactory.CreateDrawingContext(dc, res, true, true);
+            labelrenderer.Render(label, renderinfo);
+
+            using (SKImage image = SKImage.FromBitmap(bitmap))
+            {
+                // PNG is lossless, so SkiaSharp ignores the quality value of 80 for this format.
+                using (SKData data = image.Encode(SKEncodedImageFormat.Png, 80))
+                {
+                    bitmapBytes = data.ToArray();
+                }
+            }
+
+            return bitmapBytes;
+        }
+
+        public void LoadLabelFromXML(string xmlContent)
+        {
+            ILabelHelper labelHelper = ServiceLocator.Instance.CreateTypeFromInterface <ILabelHelper>();
+
+            // If OpenLabel returns null, both the old XMLContent and the old label are kept
+            // unchanged and no error is raised.
+            using (XmlReader reader = XmlReader.Create(new StringReader(xmlContent)))
+            {
+                _instanceLabel = labelHelper.OpenLabel(reader);
+                if (_instanceLabel != null)
+                {
+                    XMLContent = xmlContent;
+                    UpdateXMLContent();
+                }
+            }
+        }
+
+        public void LoadLabelFromFilePath(string filePath)
+        {
+            ILabelHelper labelHelper = ServiceLocator.Instance.CreateTypeFromInterface<ILabelHelper>();
+            XmlDocument doc = new XmlDocument();
+            // No resolver, so external entities and DTDs named in the file are not fetched.
+            doc.XmlResolver = null;
+            // The label is parsed from the file path by the helper, then the same file is read a
+            // second time as raw XML for XMLContent.
+            _instanceLabel = labelHelper.OpenLabel(filePath);
+            doc.Load(filePath);
+            XMLContent = doc.InnerXml;
+            UpdateXMLContent();
+        }
+
+        public IEnumerable<ILabelObject> GetLabelObjects()
+        {
+            // Type comes from the runtime class name, e.g. an ImageObject maps to
+            // TypeObject.ImageObject if that member exists, and to None otherwise.
+            return _instanceLabel.LayoutManager.LabelObjects.ToList().Select(s => new Model.LabelObject { Name = s.Name, Type = GetLabelObjectType(s.GetType().Name) }).ToList();
+        }
+
+        public TypeObject GetLabelObjectType(string objectType)
+        {
+            TypeObject typeObj;
+
+            if (!Enum.TryParse(objectType, out typeObj))
+                typeObj = TypeObject.None;
+
+            return typeObj;
+        }
+
+        public ILabelObject GetLabelObject(string objName)
+        {
+            Model.LabelObject labelObj = null;
+
+            if (!string.IsNullOrEmpty(objName))
+            {
+                // Name match ignores case here, unlike the image setters, which match case
+                // exactly; the first match wins when names repeat.
+                var labelObject = _instanceLabel.LayoutManager.LabelObjects.FirstOrDefault(f => f.Name.ToLower() == objName.ToLower());
+                if(labelObject != null)
+                {
+                    TypeObject typeObj;
+
+                    // When parsing fails, typeObj is left as the enum default, not explicitly set
+                    // to None.
+                    Enum.TryParse(labelObject.GetType().Name, out typeObj);
+
+                    labelObj = new Model.LabelObject { Name = labelObject.Name, Type = typeObj };
+                }
+            }
+
+            return labelObj;
+        }
+
+        public byte[] GetPreviewLabel()
+        {
+            byte[] returnBitmap = null;
+
+            // Returns null when no label is loaded; otherwise it also caches the PNG in Preview.
+            if(_instanceLabel != null)
+                returnBitmap = Preview = CreateBitmapSourceFromLabel(_instanceLabel);
+
+            return returnBitmap;
+        }
+
+        public bool SetImageFromFilePath(string objectName, string imageFile)
+        {
+            bool result = false;
+
+            if (_instanceLabel != null)
+            {
+                var labelObj = _instanceLabel.LayoutManager.LabelObjects.FirstOrDefault(o => o.Name == objectName);
+                if (labelObj != null && labelObj.GetType().Name == "ImageObject")
+                {
+                    // ReadAllBytes throws on a missing file and never returns null, so the check
+                    // below always passes.
+                    var imageBytes = File.ReadAllBytes(imageFile);
+
+                    if (imageBytes != null)
+                    {
+                        ((ImageObject)labelObj).Data = Convert.ToBase64String(imageBytes);
+                        result = true;
+                        UpdateXMLContent();
+                    }
+                }
+            }
+
+            return result;
+        }
+
+        public bool SetImageFromBase64(string objectName, string base64String)
+        {
+            bool result = false;
+
+            if (_instanceLabel != null)
+            {
+                var labelObj = _instanceLabel.LayoutManager.LabelObjects.FirstOrDefault(o => o.Name == objectName);
+                // Allows only base64 characters with at most two trailing '=' signs; an empty
+                // string also matches and clears the image. A null string makes the regex throw.
+                if (labelObj != null && labelObj.GetType().Name == "ImageObject" && Regex.IsMatch(base64String, "^[a-zA-Z0-9\\+/]*={0,2}$"))
+                {
+                    ((ImageObject)labelObj).Data = base64String;
+                    result = true;
+                    UpdateXMLContent();
+                }
+            }
+
+            return result;
+        }
+
+        private void UpdateXMLContent()
+        {
+            // Reads the previous XML only to carry its LabelApplication and DataTable forward,
+            // because the serializer writes neither of them.
+            using (XmlReader tempReader = XmlReader.Create(new StringReader(XMLContent)))
+            {
+                XmlDocument doc = new XmlDocument();
+                XmlNode docNode = doc.CreateXmlDeclaration("1.0", "utf-8", null);
+                doc.AppendChild(docNode);
+
+                using (XmlWriter writer = doc.CreateNavigator().AppendChild())
+                {
+                    writer.WriteStartElement("DesktopLabel");
+                    writer.WriteAttributeString("Version", "1");
+
+                    SerializationHelper.Serialize(writer, (IDYMOXMLSerializable)_instanceLabel);
+
+                    tempReader.ReadToFollowing("LabelApplication");
+                    // Falls back to "Blank" when the old XML has no LabelApplication element.
+                    var labelApplication = !string.IsNullOrEmpty(tempReader.Name) ? tempReader.ReadElementContentAsString() : "Blank";
+                    writer.WriteElementString("LabelApplication", labelApplication);
+
+                    // ReadElementContentAsString leaves the reader on the next node; if that node
+                    // is missing, an empty DataTable with Columns and Rows is written.
+                    var dataTable = !string.IsNullOrEmpty(tempReader.Name) ? tempReader.ReadInnerXml() : "<Columns></Columns><Rows></Rows>";
+                    writer.WriteElementString("DataTable", dataTable);
+
+                    writer.WriteEndElement();
+                }
+
+                // WriteElementString escaped the inner XML of DataTable; unescaping restores it,
+                // but it also unescapes any literal < or > in text values.
+                XMLContent = doc.InnerXml.Replace("&lt;", "<").Replace("&gt;", ">");
+            }
+        }
+
+        public bool Save(string fileName)
+        {
+            bool result = false;
+
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            // Throws if XMLContent is null, meaning no label has been loaded; it only returns
+            // false if an exception stops it first.
+            doc.LoadXml(XMLContent);
+            doc.Save(fileName);
+            result = true;
+
+            return result;
+        }
+
+        public IEnumerable<IConsumable> GetConsumablesByPrintName(string printerName)
+        {
+            var listLabelInfo = LabelInfoFactory.GetRegionableLabelInfosForPrinter(printerName);
+
+            return listLabelInfo.Select(l => new Model.Consumable { Name = l.Name, Sku = l.SKU, MetricName = l.MetricName, InchName = l.EnglishName, LongName = l.LongName, PaperName = l.PaperInfo.Name, SearchTerm = l.SearchTerms}).ToList();
+        }
+
+        public IConsumable UpdateLabelWithLabelType(string labelXml, string labelName)
+        {
+            IConsumable newConsumable = new Consumable();
+
+            LoadLabelFromXML(labelXml);
+            // The clone keeps the old objects, because the new stock label is built from scratch
+            // and then filled with them.
+            ILabel<ILayoutManager> currentLabel = (_instanceLabel as IDYMOCloneable).Clone() as ILabel<ILayoutManager>;
+            ILabel<ILayoutManager> labelToCreate = null;
+            ILabelInfo<IPaperInfo> labelInfo = LabelInfoFactory.GetLabelInfoByName(labelName);
+
+            // Anything other than die-cut is treated as continuous; a name that is not found
+            // leaves labelInfo null, which makes the factory call fail.
+            if (labelInfo is DieCutLabelInfo)
+            {
+                labelToCreate = LabelFactory.CreateDynamicLabel(labelInfo as IDieCutLabelInfo);
+            }
+            else
+            {
+                labelToCreate = LabelFactory.CreateContinuousLabel(labelInfo as IContinuousLabelInfo, 1f);
+            }
+
+            // Removes the template's default objects so only the objects copied from the old label
+            // remain.
+            labelToCreate.LayoutManager.RemoveAll();
+
+            foreach (var item in currentLabel.LayoutManager.LabelObjects)
+            {
+                labelToCreate.LayoutManager.AddLabelObject(item);
+            }
+
+            _instanceLabel = labelToCreate;
+
+            byte [] imgBytes = CreateBitmapSourceFromLabel(labelToCreate);
+
+            // Raw serialization only, with no DesktopLabel wrapper; XMLContent is not updated for
+            // the new stock.
+            newConsumable.XML = SerializeLabel();
+            newConsumable.Preview = imgBytes;
+
+            return newConsumable;
+        }
+
+        public IConsumable UpdateLabelWithDayOfTheWeekLabelType(string labelXml, string labelName)
+        {
+            Model.Consumable newConsumable = new Model.Consumable();
+
+            LoadLabelFromXML(labelXml);
+            byte[] imgBytes = CreateBitmapSourceFromLabel(_instanceLabel);
+
+            newConsumable.XML = SerializeLabel();
+            newConsumable.Preview = imgBytes;
+
+            return newConsumable;
+        }
+
+        public void UpdateFirstTextObject(FormattedText newData, out string compatiblePrinterType, out bool isVertical, string cultureName = "en")
+        {
+            if (newData != null && newData.TextSpans != null && newData.TextSpans.Any())
+            {
+                // Picks the first object whose name contains "text", then one containing
+                // "address"; a match that is not an ITextObject counts as not found.
+                var textObj = (_instanceLabel.LayoutManager.LabelObjects.FirstOrDefault(f => f.Name.ToLower().Contains("text")) as ITextObject);
+
+                if (textObj == null)
+                {
+                    textObj = _instanceLabel.LayoutManager.LabelObjects.FirstOrDefault(f => f.Name.ToLower().Contains("address")) as ITextObject;
+                }
+                
+                if (textObj != null)
+                {
+                    string nativeFontFamily = Provider.GetDefaultFontFamily(cultureName);
+
+                    var textSpanOrigin = textObj.FormattedText.FirstLineTextSpans.FirstSpan;
+                    var dymoFormattedText = new DYMOFormattedText();
+
+                    dymoFormattedText.FitMode = textObj.FormattedText.FitMode;
+                    dymoFormattedText.HorizontalAlignment = textObj.FormattedText.HorizontalAlignment;
+                    dymoFormattedText.IsVertical = textObj.FormattedText.IsVertical;
+                    dymoFormattedText.FillBrush = textObj.FormattedText.FillBrush;
+                    dymoFormattedText.VerticalAlignment = textObj.FormattedText.VerticalAlignment;
+
+                    foreach (var item in newData.TextSpans)
+                    {
+                        string fontName = string.IsNullOrEmpty(item.FontName) ? textSpanOrigin.FontInformation.FontName :
+                            item.FontName == cultureName ? nativeFontFamily :
+                            item.FontName;
+
+                        // Assigns the origin span's FontInformation directly; if FontInfo is a
+                        // class, every new span shares one font name, and the last one set wins.
+                        FontInfo fontInfo = textSpanOrigin.FontInformation;
+                        fontInfo.FontName = fontName;
+
+                        DYMO.LabelAPI.TextSpan abstractTextSpan = new DYMO.LabelAPI.TextSpan(item.Text, fontInfo, default(ETextFitMode));
+                        abstractTextSpan.FitMode = textSpanOrigin.FitMode;
+
+                        // finalTextSpan is built but never added; the list gets a separate span
+                        // without the FitMode set here.
+                        LineTextSpan finalTextSpan = new LineTextSpan(abstractTextSpan);
+                        finalTextSpan.FitMode = dymoFormattedText.FitMode;
+
+                        dymoFormattedText.LineTextSpans.Add(new LineTextSpan(abstractTextSpan));
+                    }
+
+                    textObj.FormattedText = dymoFormattedText;
+                    UpdateXMLContent();
+                }
+            }
+
+            // Vertical is relative to the stock: on landscape-default stock, portrait counts as
+            // vertical; on other stock, landscape does.
+            if (_instanceLabel.PaperInfo.DefaultOrientation.Equals(ELabelOrientation.Landscape))
+                isVertical = _instanceLabel.Orientation == ELabelOrientation.Portrait;
+            else if (_instanceLabel.Orientation.Equals(ELabelOrientation.Landscape))
+                isVertical = true;
+            else
+                isVertical = false;
+
+            // Continuous paper means tape; everything else means label printer.
+            compatiblePrinterType = _instanceLabel.LabelInfo.PaperInfo is IContinuousPaperInfo ? "TapePrinter": "LabelWriterPrinter";
+        }
+
+        public void SetLayout(bool isVertical = false)
+        {
+            ELabelOrientation Orientation = isVertical ? ELabelOrientation.Portrait : ELabelOrientation.Landscape;
+
+            // Objects are added again after the orientation changes, but the existing ones are not
+            // removed first.
+            if (Orientation != _instanceLabel.Orientation)
+            {
+                ILabel<ILayoutManager> currentLabel = (_instanceLabel as IDYMOCloneable).Clone() as ILabel<ILayoutManager>;
+                _instanceLabel.Orientation = Orientation;
+
+                foreach (var item in currentLabel.LayoutManager.LabelObjects)
+                {
+                    _instanceLabel.LayoutManager.AddLabelObject(item);
+                }
+            }
+        }
+
+        private string SerializeLabel()
+        {
+            XmlDocument doc = new XmlDocument();
+
+            using (XmlWriter writer = doc.CreateNavigator().AppendChild())
+            {
+                SerializationHelper.Serialize(writer, (IDYMOXMLSerializable)_instanceLabel);
+            }
+
+            return doc.InnerXml;
+        }
+
+        public string GetLabelSku()
+        {
+            // Returns null when no label is loaded or it has no label info.
+            return _instanceLabel?.LabelInfo?.SKU;
+        }
+    }
+}

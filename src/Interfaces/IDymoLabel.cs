@@ -1,0 +1,59 @@
+using BrareRel.Model;
+using System.Collections.Generic;
+
+namespace BrareRel.Interfaces
+{
+    /// <summary>
+    /// An abstact class definition for labels
+    /// </summary>
+    public interface IDymoLabel
+    {
+        /// <summary>
+        /// The content of label in XML format
+        /// </summary>
+        string XMLContent { get; set; }
+
+        /// <summary>
+        /// A byte[] that represents the Preview label
+        /// </summary>
+        byte[] Preview { get; set; }
+
+        /// <summary>
+        /// Get the preview of label according with chize parameter
+        /// </summary>
+        byte[] GetPreviewLabel();
+
+        /// <summary>
+        /// Method to load a label from label file path
+        /// </summary>
+        void LoadLabelFromFilePath(string filePath);
+
+        /// <summary>
+        /// Method to load a label from label xml
+        /// </summary>
+        void LoadLabelFromXML(string xmlContent);
+
+        /// <summary>
+        /// ILabelObject here is the wrapper's own interface from BrareRel.Interfaces, not the
+        /// DYMO.LabelAPI one aliased in DymoPrinter.
+        /// </summary>
+        bool UpdateLabelObject(ILabelObject labelObject, string objectValue);
+
+        /// <summary>
+        /// objectName identifies the target object by its Name, as GetLabelObject does with
+        /// objName.
+        /// </summary>
+        bool SetImageFromFilePath(string objectName, string imageFile);
+
+        bool SetImageFromBase64(string objectName, string base64String);
+
+        bool Save(string fileName);
+
+        IEnumerable<ILabelObject> GetLabelObjects();
+
+        /// <summary>
+        /// Get LabelObject based on Label Object name. If does not exists label object retunr 'null'
+        /// </summary>
+        ILabelObject GetLabelObject(string objName);
+    }
+}
