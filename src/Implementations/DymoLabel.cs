@@ -15,6 +15,7 @@ using DYMO.CrossPlatform.Common.ServiceLocator;
 using SkiaSharp;
 using BrareRel.Interfaces;
 using BrareRel.Model;
+using ILabelObject = BrareRel.Interfaces.ILabelObject;
 
 namespace BrareRel.Implementations
 {
@@ -198,6 +199,40 @@ namespace BrareRel.Implementations
             return returnBitmap;
         }
 
+        public bool UpdateLabelObject(ILabelObject labelObject, string objectValue)
+        {
+            bool result = false;
+
+            if (_instanceLabel != null && labelObject != null)
+            {
+                // Found by name as GetLabelObject finds it, ignoring case.
+                var labelObj = _instanceLabel.LayoutManager.LabelObjects.FirstOrDefault(f => f.Name.ToLower() == labelObject.Name.ToLower());
+
+                if (labelObj is ITextObject textObj)
+                {
+                    // The new text replaces every span and keeps the first span's font.
+                    var textSpanOrigin = textObj.FormattedText.FirstLineTextSpans.FirstSpan;
+                    textObj.FormattedText.LineTextSpans.Clear();
+                    textObj.FormattedText.LineTextSpans.Add(new LineTextSpan(new DYMO.LabelAPI.TextSpan(objectValue, textSpanOrigin.FontInformation, textSpanOrigin.FitMode)));
+                    result = true;
+                }
+                else if (labelObj is BarcodeObject barcodeObj)
+                {
+                    barcodeObj.Data = objectValue;
+                    result = true;
+                }
+                else if (labelObj is ImageObject)
+                {
+                    return SetImageFromBase64(labelObj.Name, objectValue);
+                }
+
+                if (result)
+                    UpdateXMLContent();
+            }
+
+            return result;
+        }
+
         public bool SetImageFromFilePath(string objectName, string imageFile)
         {
             bool result = false;
@@ -247,7 +282,7 @@ namespace BrareRel.Implementations
         {
             // Reads the previous XML only to carry its LabelApplication and DataTable forward,
             // because the serializer writes neither of them.
-            using (XmlReader tempReader = XmlReader.Create(new StringReader(XMLContent)))
+            using (XmlReader tempReader = XmlReader.Create(new StringReader(XMLContent), new XmlReaderSettings { IgnoreWhitespace = true }))
             {
                 XmlDocument doc = new XmlDocument();
                 XmlNode docNode = doc.CreateXmlDeclaration("1.0", "utf-8", null);

@@ -16,8 +16,10 @@ using System.Reflection;
 using System.Threading.Tasks;
 using IDeviceDiscoveryAgent = DYMO.LabelAPI.Interfaces.IDeviceDiscoveryAgent;
 using IDymoLabel = BrareRel.Interfaces.IDymoLabel;
+using ILabelObject = DYMO.LabelAPI.Interfaces.ILabelObject;
 using IPrinter = DYMO.LabelAPI.Interfaces.IPrinter;
 using IRollStatus = DYMO.LabelAPI.Public.Interfaces.IRollStatus;
+using TextSpan = DYMO.LabelAPI.TextSpan;
 
 namespace BrareRel.Implementations
 {
@@ -157,11 +159,11 @@ namespace BrareRel.Implementations
             if (labelObj != null)
             {
                 var printer = _printFactInstance.Printers.FirstOrDefault(f => f.Name == printerName);
-                // 0 maps to kRoll1GetNextAvailableRoll2 and 1 maps to kRoll2. Every other value,
-                // including negatives, falls through to kRoll1.
+                // 0 maps to kRoll1GetNextAvailableRoll2 and 1 maps to kRoll1. Every other value,
+                // including negatives, falls through to kRoll2.
                 ERollSelection rollSel = rollSelected == 0 ?
-                   ERollSelection.kRoll1GetNextAvailableRoll2 : rollSelected == 1 ? ERollSelection.kRoll2 :
-                   ERollSelection.kRoll1;
+                   ERollSelection.kRoll1GetNextAvailableRoll2 : rollSelected == 1 ? ERollSelection.kRoll1 :
+                   ERollSelection.kRoll2;
                 EPrintQuality prntQuality = barcodeGraphsQuality ? EPrintQuality.kPrintQualityBetterThanText : EPrintQuality.kPrintQualityText;
 
                 if (printer != null)
@@ -182,6 +184,7 @@ namespace BrareRel.Implementations
                         Collate = collate,
                         Mirror = mirror,
                         RollSelection = rollSel,
+                        PrintAnalytics = GetAnalytics(printer, labelObj._instanceLabel),
                         UseChainMarks = chainMarks,
                         PrintQuality = prntQuality,
                         PrintDensity = EPrintDensity.kPrintDensityDefault,
@@ -258,6 +261,7 @@ namespace BrareRel.Implementations
                     Collate = false,
                     Mirror = printParam.Mirror,
                     RollSelection = rollSel,
+                    PrintAnalytics = GetAnalytics(printer, labelObj._instanceLabel),
                     UseChainMarks = false,
                     PrintQuality = prntQuality,
                     PrintDensity = EPrintDensity.kPrintDensityDefault,
@@ -306,8 +310,8 @@ namespace BrareRel.Implementations
             {
                 var printer = _printFactInstance.Printers.FirstOrDefault(f => f.Name == printerName);
                 ERollSelection rollSel = rollSelected == 0 ?
-                   ERollSelection.kRoll1GetNextAvailableRoll2 : rollSelected == 1 ? ERollSelection.kRoll2 :
-                   ERollSelection.kRoll1;
+                   ERollSelection.kRoll1GetNextAvailableRoll2 : rollSelected == 1 ? ERollSelection.kRoll1 :
+                   ERollSelection.kRoll2;
                 EPrintQuality prntQuality = barcodeGraphsQuality ? EPrintQuality.kPrintQualityBetterThanText : EPrintQuality.kPrintQualityText;
 
                 // Items that are not DymoLabel become null entries in this sequence.
@@ -328,6 +332,7 @@ namespace BrareRel.Implementations
                         Collate = collate,
                         Mirror = mirror,
                         RollSelection = rollSel,
+                        PrintAnalytics = GetAnalytics(printer, labels.FirstOrDefault()._instanceLabel),
                         UseChainMarks = chainMarks,
                         PrintQuality = prntQuality,
                         PrintDensity = EPrintDensity.kPrintDensityDefault,

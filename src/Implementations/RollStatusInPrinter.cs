@@ -1,5 +1,3 @@
-using BrareRel.Entities;
-using BrareRel.Exceptions;
 using BrareRel.Interfaces;
 using System.Dynamic;
 using DYMO.LabelAPI;

@@ -3,7 +3,7 @@ namespace BrareRel.Interfaces
     /// <summary>
     /// Supported type of Labels to print
     /// </summary>
-    public interface IConsumable
+    public partial interface IConsumable
     {
         /// <summary>
         /// Name of label

@@ -37,18 +37,33 @@ namespace BrareRel.Interfaces
         /// ILabelObject here is the wrapper's own interface from BrareRel.Interfaces, not the
         /// DYMO.LabelAPI one aliased in DymoPrinter.
         /// </summary>
+        /// <param name="labelObject">Label object to update</param>
+        /// <param name="objectValue"> New Value</param>
         bool UpdateLabelObject(ILabelObject labelObject, string objectValue);
 
         /// <summary>
         /// objectName identifies the target object by its Name, as GetLabelObject does with
         /// objName.
         /// </summary>
+        /// <param name="objectName">Name of the image object to update</param>
+        /// <param name="imageFile">Image Filename to upload</param>
         bool SetImageFromFilePath(string objectName, string imageFile);
 
+        /// <summary>
+        /// Same as SetImageFromFilePath, but the image data comes as a base64 string instead of a
+        /// file.
+        /// </summary>
         bool SetImageFromBase64(string objectName, string base64String);
 
+        /// <summary>
+        /// Save the current state of the label to a file
+        /// </summary>
+        /// <param name="fileName">Filename to save the label</param>
         bool Save(string fileName);
 
+        /// <summary>
+        /// Returns a list of objects found in the label
+        /// </summary>
         IEnumerable<ILabelObject> GetLabelObjects();
 
         /// <summary>

@@ -1,5 +1,4 @@
 using BrareRel.Enums;
-using BrareRel.Exceptions;
 using BrareRel.Model;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,7 @@ namespace BrareRel.Interfaces
     /// <summary>
     /// Wrapper result for get current Roll Status in Printer
     /// </summary>
-    public interface IRollStatusInPrinter
+    public partial interface IRollStatusInPrinter
     {
         /// <summary>
         /// sku of the Current Loaded Label Media or empty in case of unsupported

@@ -20,6 +20,12 @@ namespace BrareRel.Model
             set;
         }
 
+        public string DisplayName
+        {
+            get;
+            set;
+        }
+
         public string MetricName
         {
             get;
@@ -64,9 +70,9 @@ namespace BrareRel.Model
 
         public Consumable()
         {
-            // Chained assignment gives all seven strings the same empty value, so callers can read
+            // Chained assignment gives all eight strings the same empty value, so callers can read
             // them without null checks.
-            SearchTerm = PaperName = LongName = MetricName = InchName = Sku = Name = "";
+            SearchTerm = PaperName = LongName = MetricName = InchName = DisplayName = Sku = Name = "";
             Preview = null;
         }
     }
