@@ -223,6 +223,8 @@ namespace BrareRel.Implementations
                 }
                 else if (labelObj is ImageObject)
                 {
+                    // Base64 image data is checked and stored as SetImageFromBase64 does, which
+                    // also brings XMLContent up to date.
                     return SetImageFromBase64(labelObj.Name, objectValue);
                 }
 
