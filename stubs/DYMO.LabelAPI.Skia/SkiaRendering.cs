@@ -3,7 +3,6 @@
 // inside its bounds.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using DYMO.LabelAPI.Interfaces;
 using SkiaSharp;
 
@@ -41,7 +40,6 @@ namespace DYMO.LabelAPI.Skia
     public class SkiaDrawingContext : IDrawingContext
     {
         public SKCanvas Canvas { get; set; }
-        public IResolution Resolution { get; set; }
         public bool Antialias { get; set; }
         public bool SubpixelText { get; set; }
     }
@@ -50,7 +48,7 @@ namespace DYMO.LabelAPI.Skia
     {
         public static IDrawingContext CreateDrawingContext(SKCanvas canvas, IResolution resolution, bool antialias, bool subpixelText)
         {
-            return new SkiaDrawingContext { Canvas = canvas, Resolution = resolution, Antialias = antialias, SubpixelText = subpixelText };
+            return new SkiaDrawingContext { Canvas = canvas, Antialias = antialias, SubpixelText = subpixelText };
         }
     }
 
