@@ -28,12 +28,12 @@ namespace DYMO.LabelAPI.Skia
             bool portrait = label.Orientation == ELabelOrientation.Portrait;
             float width = portrait ? label.PaperInfo.Height : label.PaperInfo.Width;
             float height = portrait ? label.PaperInfo.Width : label.PaperInfo.Height;
-            return new SkiaDYMOBitmap(new SKBitmap(ToPixels(width, resolution), ToPixels(height, resolution)));
+            return new SkiaDYMOBitmap(new SKBitmap((int)Math.Round(ToPixels(width, resolution)), (int)Math.Round(ToPixels(height, resolution))));
         }
 
-        internal static int ToPixels(float millimetres, IResolution resolution)
+        internal static float ToPixels(float millimetres, IResolution resolution)
         {
-            return (int)Math.Round(millimetres * resolution.Dpi / 25.4f);
+            return millimetres * resolution.Dpi / 25.4f;
         }
     }
 
@@ -72,7 +72,7 @@ namespace DYMO.LabelAPI.Skia
                 foreach (LabelObjectBase labelObject in label.LayoutManager.LabelObjects)
                 {
                     var bounds = labelObject.Bounds;
-                    SKRect rect = SKRect.Create(Scale(bounds.X), Scale(bounds.Y), Scale(bounds.Width), Scale(bounds.Height));
+                    SKRect rect = SKRect.Create(SkiaBitmapFactory.ToPixels(bounds.X, _resolution), SkiaBitmapFactory.ToPixels(bounds.Y, _resolution), SkiaBitmapFactory.ToPixels(bounds.Width, _resolution), SkiaBitmapFactory.ToPixels(bounds.Height, _resolution));
                     canvas.Save();
                     canvas.ClipRect(rect);
                     switch (labelObject)
@@ -96,11 +96,6 @@ namespace DYMO.LabelAPI.Skia
                     canvas.Restore();
                 }
             }
-        }
-
-        private float Scale(float millimetres)
-        {
-            return millimetres * _resolution.Dpi / 25.4f;
         }
 
         /// <summary>

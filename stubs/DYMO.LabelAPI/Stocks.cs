@@ -75,17 +75,19 @@ namespace DYMO.LabelAPI
 
         public static ILabelInfo<IPaperInfo> GetLabelInfoByName(string name)
         {
-            lock (_labelInfos)
-            {
-                return _labelInfos.FirstOrDefault(l => l.Name == name);
-            }
+            return Find(l => l.Name == name);
         }
 
         public static ILabelInfo<IPaperInfo> GetLabelInfoBySku(string sku)
         {
+            return Find(l => l.SKU == sku);
+        }
+
+        private static ILabelInfo<IPaperInfo> Find(Func<LabelInfo, bool> match)
+        {
             lock (_labelInfos)
             {
-                return _labelInfos.FirstOrDefault(l => l.SKU == sku);
+                return _labelInfos.FirstOrDefault(match);
             }
         }
 
