@@ -305,14 +305,19 @@ namespace BrareRel.Implementations
                     // ReadElementContentAsString leaves the reader on the next node; if that node
                     // is missing, an empty DataTable with Columns and Rows is written.
                     var dataTable = !string.IsNullOrEmpty(tempReader.Name) ? tempReader.ReadInnerXml() : "<Columns></Columns><Rows></Rows>";
-                    writer.WriteElementString("DataTable", dataTable);
+                    // The inner XML of DataTable is written as markup, so no text value is escaped
+                    // or unescaped along with it.
+                    writer.WriteStartElement("DataTable");
+                    using (XmlReader dataTableReader = XmlReader.Create(new StringReader(dataTable), new XmlReaderSettings { ConformanceLevel = ConformanceLevel.Fragment }))
+                    {
+                        writer.WriteNode(dataTableReader, false);
+                    }
+                    writer.WriteEndElement();
 
                     writer.WriteEndElement();
                 }
 
-                // WriteElementString escaped the inner XML of DataTable; unescaping restores it,
-                // but it also unescapes any literal < or > in text values.
-                XMLContent = doc.InnerXml.Replace("&lt;", "<").Replace("&gt;", ">");
+                XMLContent = doc.InnerXml;
             }
         }
 
@@ -464,8 +469,8 @@ namespace BrareRel.Implementations
         {
             ELabelOrientation Orientation = isVertical ? ELabelOrientation.Portrait : ELabelOrientation.Landscape;
 
-            // Objects are added again after the orientation changes, but the existing ones are not
-            // removed first.
+            // Setting the orientation lays the label out anew with no objects, so the objects are
+            // added again from the clone.
             if (Orientation != _instanceLabel.Orientation)
             {
                 ILabel<ILayoutManager> currentLabel = (_instanceLabel as IDYMOCloneable).Clone() as ILabel<ILayoutManager>;
@@ -475,6 +480,8 @@ namespace BrareRel.Implementations
                 {
                     _instanceLabel.LayoutManager.AddLabelObject(item);
                 }
+
+                UpdateXMLContent();
             }
         }
 

@@ -349,8 +349,7 @@ namespace BrareRel.Implementations
 
                     bool isUpdatable = false;
 
-                    // The loop stops at the first updatable label, so colour and barcode
-                    // adjustments are applied only up to and including that label.
+                    // Colour and barcode adjustments are applied to every label in the batch.
                     foreach (var label in labels)
                     {
                         SetContinuousBlackColor(label._instanceLabel);
@@ -358,9 +357,7 @@ namespace BrareRel.Implementations
 
                         // One updatable label is enough to send the whole batch through
                         // HandleUpdateAfterPrint.
-                        isUpdatable = label._instanceLabel.LayoutManager.LabelObjects.OfType<IUpdateAfterPrint>().Count() > 0;
-                        if (isUpdatable)
-                            break;
+                        isUpdatable |= label._instanceLabel.LayoutManager.LabelObjects.OfType<IUpdateAfterPrint>().Count() > 0;
                     }
 
                     List<ILabel<ILayoutManager>> updatedlabelCollection = new List<ILabel<ILayoutManager>>();

@@ -324,13 +324,8 @@ namespace BrareRel.Implementations
                         SetContinuousBlackColor(label._instanceLabel);
                         SetBarcodeResolution(label._instanceLabel, printerName);
                         // A single label with update-after-print objects switches the whole batch
-                        // to expansion, and the scan stops at that label.
-                        containUpdateAfterPrint = label._instanceLabel.LayoutManager.LabelObjects.OfType<IUpdateAfterPrint>().Count() > 0;
-
-                        if (containUpdateAfterPrint)
-                        {
-                            break;
-                        }
+                        // to expansion; every label still gets the adjustments above.
+                        containUpdateAfterPrint |= label._instanceLabel.LayoutManager.LabelObjects.OfType<IUpdateAfterPrint>().Count() > 0;
                     }
 
                     if (containUpdateAfterPrint)

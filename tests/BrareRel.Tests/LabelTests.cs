@@ -100,6 +100,7 @@ namespace BrareRel.Tests
         {
             var label = TestSetup.NewLabel(File.ReadAllText(TestSetup.SampleFile));
             label.UpdateLabelObject(label.GetLabelObject("Barcode"), "999");
+            label.UpdateLabelObject(label.GetLabelObject("Address"), "A&B <1>");
             string file = Path.Combine(TestSetup.NewFolder(), "saved.label");
 
             Assert.True(label.Save(file));
@@ -110,6 +111,7 @@ namespace BrareRel.Tests
             var saved = XElement.Parse(loaded.XMLContent);
             Assert.Equal("999", Object(loaded, "Barcode").Value);
             Assert.Equal("Hello world", Object(loaded, "Text").Value);
+            Assert.Equal("A&B <1>", Object(loaded, "Address").Value);
             Assert.Equal("Blank", saved.Element("LabelApplication").Value);
             Assert.Equal("Ann", saved.Element("DataTable").Descendants("Cell").Single().Value);
         }

@@ -105,6 +105,10 @@ namespace BrareRel.Tests
             var (_, job) = await TestSetup.Print(p => p.PrintLabel(label, "Tape 180"));
 
             Assert.Equal(new[] { "LabelBlack", "Red" }, job.Descendants("Span").Select(s => (string)s.Attribute("Color")));
+
+            var counter = TestSetup.NewLabel(TestSetup.LabelXml("BR-2012", "<CounterObject Name=\"Counter\" Bounds=\"1,1,20,6\">1</CounterObject>"));
+            var (_, batch) = await TestSetup.Print(p => p.PrintLabel(new IDymoLabel[] { counter, TestSetup.NewLabel(TestSetup.LabelXml("BR-2012", TestSetup.TextObject("Black", "a"))) }, "Tape 180"));
+            Assert.Equal("LabelBlack", (string)batch.Descendants("Span").Single().Attribute("Color"));
         }
 
         [Theory]

@@ -109,6 +109,7 @@ namespace BrareRel.Tests
             var names = label.GetLabelObjects().Select(o => o.Name).ToList();
 
             label.SetLayout(true);
+            Assert.Equal("Portrait", (string)XElement.Parse(label.XMLContent).Element("Label").Attribute("Orientation"));
             label.UpdateFirstTextObject(null, out _, out bool isVertical);
 
             Assert.True(isVertical);
