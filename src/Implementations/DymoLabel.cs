@@ -93,8 +93,8 @@ namespace BrareRel.Implementations
 
             // The cast assumes the factory returns a SkiaDYMOBitmap; any other type makes
             // SkiaBitmap throw a NullReferenceException.
-            SKBitmap bitmap = (ServiceLocator.Instance.CreateTypeFromInterface<IBitmapFactory>().Create(label, res, false, false) as SkiaDYMOBitmap).SkiaBitmap;
-            SKCanvas dc = new SKCanvas(bitmap);
+            using SKBitmap bitmap = (ServiceLocator.Instance.CreateTypeFromInterface<IBitmapFactory>().Create(label, res, false, false) as SkiaDYMOBitmap).SkiaBitmap;
+            using SKCanvas dc = new SKCanvas(bitmap);
             ILabelRenderer labelrenderer = LabelFactory.CreateRenderer(res);
             labelrenderer.Label = label;
 
@@ -375,11 +375,12 @@ namespace BrareRel.Implementations
             }
 
             _instanceLabel = labelToCreate;
+            UpdateXMLContent();
 
             byte [] imgBytes = CreateBitmapSourceFromLabel(labelToCreate);
 
-            // Raw serialization only, with no DesktopLabel wrapper; XMLContent is not updated for
-            // the new stock.
+            // Raw serialization only, with no DesktopLabel wrapper; XMLContent above holds the
+            // wrapped label on the new stock.
             newConsumable.XML = SerializeLabel();
             newConsumable.Preview = imgBytes;
 
@@ -439,12 +440,10 @@ namespace BrareRel.Implementations
                         DYMO.LabelAPI.TextSpan abstractTextSpan = new DYMO.LabelAPI.TextSpan(item.Text, fontInfo, default(ETextFitMode));
                         abstractTextSpan.FitMode = textSpanOrigin.FitMode;
 
-                        // finalTextSpan is built but never added; the list gets a separate span
-                        // without the FitMode set here.
                         LineTextSpan finalTextSpan = new LineTextSpan(abstractTextSpan);
                         finalTextSpan.FitMode = dymoFormattedText.FitMode;
 
-                        dymoFormattedText.LineTextSpans.Add(new LineTextSpan(abstractTextSpan));
+                        dymoFormattedText.LineTextSpans.Add(finalTextSpan);
                     }
 
                     textObj.FormattedText = dymoFormattedText;

@@ -93,16 +93,18 @@ namespace BrareRel.Implementations
             {
                 if (_printFactInstance?.Printers != null)
                 {
+                    var refreshTasks = new List<Task>();
                     foreach (var printer in _printFactInstance.Printers)
                     {
-                        // These refresh tasks are not awaited, so the list returned below is the
-                        // shared list that background updates keep changing after this call
-                        // returns.
-                        Task.Run(() =>
+                        // The refresh tasks run in the background and are all awaited before the
+                        // list is returned.
+                        refreshTasks.Add(Task.Run(() =>
                         {
-                            AssignPrinterInfo(printer);
-                        });
+                            return AssignPrinterInfo(printer);
+                        }));
                     }
+
+                    Task.WaitAll(refreshTasks.ToArray());
                 }
             }
             catch (Exception ex)
@@ -111,7 +113,12 @@ namespace BrareRel.Implementations
                 throw new Exception("Error getting printers", ex);
             }
 
-            return _printersList;
+            // A copy taken under the lock, so later background updates cannot change the list
+            // while the caller enumerates it.
+            lock (_printerListLock)
+            {
+                return _printersList.ToList();
+            }
         }
 
         /// <summary>
@@ -128,9 +135,12 @@ namespace BrareRel.Implementations
 
             if ( printer != null)
             {
-                AssignPrinterInfo(printer);
-                // The factory lookup above ignores case, but this lookup matches the exact name.
-                return _printersList.FirstOrDefault(f => f.Name == printerName);
+                Task.Run(() => AssignPrinterInfo(printer)).Wait();
+                // Looked up by the factory printer's own name, as the list records it.
+                lock (_printerListLock)
+                {
+                    return _printersList.FirstOrDefault(f => f.Name == printer.Name);
+                }
             }
 
             return null;
@@ -468,7 +478,7 @@ namespace BrareRel.Implementations
         /// Private class member for picking up information about a printer by calling the library functions 
         /// and updates the _printerList in an Asynchronous manner
         /// </summary>
-        private  async void AssignPrinterInfo(IPrinter printer)
+        private  async Task AssignPrinterInfo(IPrinter printer)
         {
             // Printers without IPrinterInfo are recorded as not connected and not local.
             bool connected = false;
@@ -565,7 +575,7 @@ namespace BrareRel.Implementations
         /// <summary>
         /// Function called on the event for printer bring found
         /// </summary>
-        private void OnPrinterFound(object sender, IPrinter e)
+        private async void OnPrinterFound(object sender, IPrinter e)
         {
             // Events without a sender are ignored.
             if ( sender == null )
@@ -577,15 +587,22 @@ namespace BrareRel.Implementations
 
             foreach (var printer in _printFactInstance.Printers)
             {
+                bool knownPrinter;
+                lock (_printerListLock)
+                {
+                    knownPrinter = _printersList.Any(p => p.Name == printer.Name);
+                }
+
                 // Only printers not yet in the list are refreshed here. Already known printers
                 // keep their last recorded state.
-                if ( !_printersList.Any( p => p.Name == printer.Name))
+                if ( !knownPrinter)
                 {
-                    AssignPrinterInfo(printer);
+                    await AssignPrinterInfo(printer);
                     newPrinterFound = true;
                 }
             }
-            // Raised on every factory notification, with false when nothing new was added.
+            // Raised on every factory notification once the new printers are recorded, with false
+            // when nothing new was added.
             PrintersFound?.Invoke(this, newPrinterFound);
         }
 
@@ -610,9 +627,15 @@ namespace BrareRel.Implementations
         /// </summary>
         private async Task PrintAndPostPrint(IPrinter testPrinter, List<ILabel<ILayoutManager>> labelsToPrint, PrintParameters printParams)
         {
-            // Deactivation waits until Print has completed.
-            await testPrinter.Print(labelsToPrint, printParams);
-            await testPrinter.DeactivateCurrentPrinter();
+            // Deactivation waits until Print has completed, and runs even when Print throws.
+            try
+            {
+                await testPrinter.Print(labelsToPrint, printParams);
+            }
+            finally
+            {
+                await testPrinter.DeactivateCurrentPrinter();
+            }
         }
 
         private void SetContinuousBlackColor(ILabel<ILayoutManager> label)

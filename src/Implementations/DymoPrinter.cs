@@ -348,12 +348,18 @@ namespace BrareRel.Implementations
         }
 
         /// <summary>
-        /// Deactivation runs only after Print completes, closing the activation done in PrintLabel.
+        /// Deactivation runs after Print completes or throws, closing the activation done in PrintLabel.
         /// </summary>
         private async Task PrintAndPostPrint(IPrinter printer, List<ILabel<ILayoutManager>> labelsToPrint, PrintParameters printParams)
         {
-            await printer.Print(labelsToPrint, printParams);
-            await printer.DeactivateCurrentPrinter();
+            try
+            {
+                await printer.Print(labelsToPrint, printParams);
+            }
+            finally
+            {
+                await printer.DeactivateCurrentPrinter();
+            }
         }
 
         /// <summary>
