@@ -98,10 +98,7 @@ namespace BrareRel.Implementations
                     {
                         // The refresh tasks run in the background and are all awaited before the
                         // list is returned.
-                        refreshTasks.Add(Task.Run(() =>
-                        {
-                            return AssignPrinterInfo(printer);
-                        }));
+                        refreshTasks.Add(Task.Run(() => AssignPrinterInfo(printer)));
                     }
 
                     Task.WaitAll(refreshTasks.ToArray());
