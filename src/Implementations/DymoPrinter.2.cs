@@ -427,9 +427,7 @@ namespace BrareRel.Implementations
                 };
             }
 
-            var printerProto = printer.PrinterCommunication;
-
-            if (printerProto is IRollStatus rollStatus)
+            if (printer.PrinterCommunication is IRollStatus rollStatus)
             {
                 // Roll data is read on a thread pool thread rather than the caller's.
                 return await Task.Run(() =>
@@ -557,7 +555,7 @@ namespace BrareRel.Implementations
 
                 if (agent.IsValueCreated && instance != null)
                 {
-                    if ((instance as ISdkDeviceDiscoveryAgent) is ISdkDeviceDiscoveryAgent sdkDeviceDiscovery)
+                    if (instance is ISdkDeviceDiscoveryAgent sdkDeviceDiscovery)
                     {
                         // The loop does not stop at a match, so each SDK agent in turn overwrites
                         // the result, and the value returned is what the last such agent found.
@@ -622,16 +620,16 @@ namespace BrareRel.Implementations
         /// Calls print and deactivates the printer afterwards.
         /// Calling await ensures we wait for the printer communication to finish before responding back to the user
         /// </summary>
-        private async Task PrintAndPostPrint(IPrinter testPrinter, List<ILabel<ILayoutManager>> labelsToPrint, PrintParameters printParams)
+        private async Task PrintAndPostPrint(IPrinter printer, List<ILabel<ILayoutManager>> labelsToPrint, PrintParameters printParams)
         {
             // Deactivation waits until Print has completed, and runs even when Print throws.
             try
             {
-                await testPrinter.Print(labelsToPrint, printParams);
+                await printer.Print(labelsToPrint, printParams);
             }
             finally
             {
-                await testPrinter.DeactivateCurrentPrinter();
+                await printer.DeactivateCurrentPrinter();
             }
         }
 
@@ -642,12 +640,10 @@ namespace BrareRel.Implementations
             if (!(label.LayoutManager is IContinuousLayoutManager))
                 return;
 
-            var textObjects = label.LayoutManager.LabelObjects;
-
             //Perform Black replacement for any black color objects to label black
-            foreach (ILabelObject lbl in textObjects)
+            foreach (ILabelObject labelObject in label.LayoutManager.LabelObjects)
             {
-                if ((lbl as ITextObject) is ITextObject textObj)
+                if (labelObject is ITextObject textObj)
                 {
                     foreach (TextSpan ts in textObj.FormattedText.AllTextSpans)
                     {
@@ -664,14 +660,12 @@ namespace BrareRel.Implementations
 
         private void SetBarcodeResolution(ILabel<ILayoutManager> label, string printer)
         {
-            var labelObjects = label.LayoutManager.LabelObjects;
-
-            foreach (var v in labelObjects)
+            foreach (var labelObject in label.LayoutManager.LabelObjects)
             {
                 //Applying correct resolution for better print output quality
                 //to ensure the resolution of barcode matches the printer resolution
 
-                if (v is IBaseBarcodeObject bar)
+                if (labelObject is IBaseBarcodeObject bar)
                 {
                     try
                     {
@@ -712,8 +706,7 @@ namespace BrareRel.Implementations
                     {
                         foreach (var label in labels)
                         {
-                            var nextLabel = label.Clone() as ILabel<ILayoutManager>;
-                            returnedLabels.Add(nextLabel);
+                            returnedLabels.Add(label.Clone() as ILabel<ILayoutManager>);
                         }
                     }
                 }
@@ -724,8 +717,7 @@ namespace BrareRel.Implementations
                         returnedLabels.Add(label);
                         for (int numLabels = 1; numLabels < numCopies; numLabels++)
                         {
-                            var nextLabel = label.Clone() as ILabel<ILayoutManager>;
-                            returnedLabels.Add(nextLabel);
+                            returnedLabels.Add(label.Clone() as ILabel<ILayoutManager>);
                         }
                     }
                 }
@@ -769,7 +761,7 @@ namespace BrareRel.Implementations
             }
         }
 
-        private DYMOPrintAnalytics GetAnalytics(IPrinter ptr, ILabel<ILayoutManager> Label, int numLabels = 1)
+        private DYMOPrintAnalytics GetAnalytics(IPrinter ptr, ILabel<ILayoutManager> label, int numLabels = 1)
         {
             var analytics = new DYMOPrintAnalytics();
             // Without a user ID, every call produces a new GUID, so analytics from separate prints
@@ -777,7 +769,7 @@ namespace BrareRel.Implementations
             analytics.UniqueUserID = String.IsNullOrEmpty(UserID) ? Guid.NewGuid().ToString() : UserID;
             analytics.SendData = CanSendData;
             analytics.NumberOfLabelsPrinted = numLabels;
-            analytics.PaperName = Label.PaperInfo.Name;
+            analytics.PaperName = label.PaperInfo.Name;
             analytics.PrinterDriverName = ptr.DriverName;
             analytics.PrintAction = EPrintAction.NonPPUPrint;
             analytics.EventCategory = PrintCategory;
