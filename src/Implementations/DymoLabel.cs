@@ -85,7 +85,7 @@ namespace BrareRel.Implementations
         {
             // A fresh default resolution is used for every render, and the same one is given to
             // the bitmap factory and to the renderer.
-            IResolution res = new global::DYMO.LabelAPI.Resolution();
+            IResolution res = new Resolution();
 
             RenderInfo renderinfo = new RenderInfo(null, true, false);
 
@@ -151,7 +151,7 @@ namespace BrareRel.Implementations
         {
             // Type comes from the runtime class name, e.g. an ImageObject maps to
             // TypeObject.ImageObject if that member exists, and to None otherwise.
-            return _instanceLabel.LayoutManager.LabelObjects.ToList().Select(s => new Model.LabelObject { Name = s.Name, Type = GetLabelObjectType(s.GetType().Name) }).ToList();
+            return _instanceLabel.LayoutManager.LabelObjects.Select(s => new Model.LabelObject { Name = s.Name, Type = GetLabelObjectType(s.GetType().Name) }).ToList();
         }
 
         public TypeObject GetLabelObjectType(string objectType)
@@ -323,17 +323,14 @@ namespace BrareRel.Implementations
 
         public bool Save(string fileName)
         {
-            bool result = false;
-
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
-            // Throws if XMLContent is null, meaning no label has been loaded; it only returns
-            // false if an exception stops it first.
+            // Throws if XMLContent is null, meaning no label has been loaded; it never returns
+            // false.
             doc.LoadXml(XMLContent);
             doc.Save(fileName);
-            result = true;
 
-            return result;
+            return true;
         }
 
         public IEnumerable<IConsumable> GetConsumablesByPrintName(string printerName)
@@ -350,8 +347,8 @@ namespace BrareRel.Implementations
             LoadLabelFromXML(labelXml);
             // The clone keeps the old objects, because the new stock label is built from scratch
             // and then filled with them.
-            ILabel<ILayoutManager> currentLabel = (_instanceLabel as IDYMOCloneable).Clone() as ILabel<ILayoutManager>;
-            ILabel<ILayoutManager> labelToCreate = null;
+            ILabel<ILayoutManager> currentLabel = _instanceLabel.Clone() as ILabel<ILayoutManager>;
+            ILabel<ILayoutManager> labelToCreate;
             ILabelInfo<IPaperInfo> labelInfo = LabelInfoFactory.GetLabelInfoByName(labelName);
 
             // Anything other than die-cut is treated as continuous; a name that is not found
@@ -406,7 +403,7 @@ namespace BrareRel.Implementations
             {
                 // Picks the first object whose name contains "text", then one containing
                 // "address"; a match that is not an ITextObject counts as not found.
-                var textObj = (_instanceLabel.LayoutManager.LabelObjects.FirstOrDefault(f => f.Name.ToLower().Contains("text")) as ITextObject);
+                var textObj = _instanceLabel.LayoutManager.LabelObjects.FirstOrDefault(f => f.Name.ToLower().Contains("text")) as ITextObject;
 
                 if (textObj == null)
                 {
@@ -466,14 +463,14 @@ namespace BrareRel.Implementations
 
         public void SetLayout(bool isVertical = false)
         {
-            ELabelOrientation Orientation = isVertical ? ELabelOrientation.Portrait : ELabelOrientation.Landscape;
+            ELabelOrientation orientation = isVertical ? ELabelOrientation.Portrait : ELabelOrientation.Landscape;
 
             // Setting the orientation lays the label out anew with no objects, so the objects are
             // added again from the clone.
-            if (Orientation != _instanceLabel.Orientation)
+            if (orientation != _instanceLabel.Orientation)
             {
-                ILabel<ILayoutManager> currentLabel = (_instanceLabel as IDYMOCloneable).Clone() as ILabel<ILayoutManager>;
-                _instanceLabel.Orientation = Orientation;
+                ILabel<ILayoutManager> currentLabel = _instanceLabel.Clone() as ILabel<ILayoutManager>;
+                _instanceLabel.Orientation = orientation;
 
                 foreach (var item in currentLabel.LayoutManager.LabelObjects)
                 {
