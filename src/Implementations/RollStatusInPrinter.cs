@@ -1,5 +1,4 @@
 using BrareRel.Interfaces;
-using System.Dynamic;
 using DYMO.LabelAPI;
 
 namespace BrareRel.Implementations

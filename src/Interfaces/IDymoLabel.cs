@@ -1,4 +1,3 @@
-using BrareRel.Model;
 using System.Collections.Generic;
 
 namespace BrareRel.Interfaces

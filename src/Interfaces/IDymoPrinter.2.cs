@@ -1,4 +1,3 @@
-using BrareRel.Enums;
 using BrareRel.Model;
 using System;
 using System.Collections.Generic;

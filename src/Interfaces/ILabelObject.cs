@@ -1,5 +1,3 @@
-using BrareRel.Model;
-
 namespace BrareRel.Interfaces
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using System;
 using DYMO.LabelAPI;
 
 namespace BrareRel.Interfaces
