@@ -226,7 +226,7 @@ namespace BrareRel.Implementations
                         Collate = collate,
                         Mirror = mirror,
                         RollSelection = currentRoll,
-                        PrintAnalytics = GetAnalytics(ptr: printer, Label: labelObj._instanceLabel),
+                        PrintAnalytics = GetAnalytics(ptr: printer, label: labelObj._instanceLabel),
                         UseChainMarks = chainMarks,
                         PrintQuality = barQuality,
                         PrintDensity = EPrintDensity.VeryBlack,
@@ -301,7 +301,7 @@ namespace BrareRel.Implementations
                         Collate = collate,
                         Mirror = mirror,
                         RollSelection = currentRoll,
-                        PrintAnalytics = GetAnalytics(ptr: printer, Label: labels.FirstOrDefault()._instanceLabel),
+                        PrintAnalytics = GetAnalytics(ptr: printer, label: labels.FirstOrDefault()._instanceLabel),
                         UseChainMarks = chainMarks,
                         PrintQuality = barQuality,
                         PrintDensity = EPrintDensity.VeryBlack,
@@ -409,10 +409,9 @@ namespace BrareRel.Implementations
                             barcodeObj.ResolutionHint = myPrinter.Resolution;
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         barcodeObj.ResolutionHint = new Resolution(180);
-                        var message = ex.Message;
                     }
                 }
             }
@@ -474,14 +473,14 @@ namespace BrareRel.Implementations
         /// An empty UserID yields a fresh GUID on every call, so such prints share no user ID. The
         /// app name and category come from SetAppSDKName and default to the Windows SDK values.
         /// </summary>
-        private DYMO.CrossPlatform.Common.Helpers.DYMOPrintAnalytics GetAnalytics(IPrinter ptr, ILabel<ILayoutManager> Label, int numLabels = 1)
+        private DYMO.CrossPlatform.Common.Helpers.DYMOPrintAnalytics GetAnalytics(IPrinter ptr, ILabel<ILayoutManager> label, int numLabels = 1)
         {
             DYMO.CrossPlatform.Common.Helpers.DYMOPrintAnalytics analytics = new DYMO.CrossPlatform.Common.Helpers.DYMOPrintAnalytics
             {
                 UniqueUserID = string.IsNullOrEmpty(this.UserID) ? Guid.NewGuid().ToString() : this.UserID,
                 SendData = this.CanSendData,
                 NumberOfLabelsPrinted = numLabels,
-                PaperName = Label.PaperInfo.Name,
+                PaperName = label.PaperInfo.Name,
                 PrinterDriverName = ptr.DriverName,
                 PrintAction = EPrintAction.PrintDialog,
                 EventCategory = PrintCategory
@@ -499,15 +498,15 @@ namespace BrareRel.Implementations
             switch (appSDK)
             {
                 case AppTypeSDK.JavaScript:
-                    AppSDKName = $"DYMO.Javascript.SDK";
+                    AppSDKName = "DYMO.Javascript.SDK";
                     PrintCategory = EEventCategory.ApiJavaScriptSDK;
                     break;
                 case AppTypeSDK.WordAddIn:
-                    AppSDKName = $"DYMO.Word.AddIn";
+                    AppSDKName = "DYMO.Word.AddIn";
                     PrintCategory = EEventCategory.ApiWordAddIn;
                     break;
                 case AppTypeSDK.WindowsSDK:
-                    AppSDKName = $"DYMO.Windows.SDK";
+                    AppSDKName = "DYMO.Windows.SDK";
                     PrintCategory = EEventCategory.ApiSDK;
                     break;
             }
