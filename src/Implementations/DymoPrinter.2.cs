@@ -71,7 +71,7 @@ namespace BrareRel.Implementations
         }
 
         /// <summary>
-        /// Consturctor which gets called when the singleton object is first created
+        /// Constructor which gets called when the singleton object is first created
         /// </summary>
         private DymoPrinter()
         {
@@ -144,7 +144,7 @@ namespace BrareRel.Implementations
         }
 
         /// <summary>
-        /// Prints the label supplied with the speciifed parameters
+        /// Prints the label supplied with the specified parameters
         /// </summary>
         /// <param name="label">IDymoLabel object</param>
         /// <param name="printerName">Printer name</param>
@@ -154,7 +154,7 @@ namespace BrareRel.Implementations
         /// <param name="rollSelected">0 for Auto, 1 for First Roll, 2 for Second Roll</param>
         /// <param name="chainMarks">Sets chain marks</param>
         /// <param name="barcodeGraphsQuality">Sets barcode print quality to better than text</param>
-        /// <returns>True if printing is sucessful otherwise false</returns>
+        /// <returns>True if printing is successful otherwise false</returns>
         public async Task <bool> PrintLabel(IDymoLabel label, string printerName, int copies = 1, bool collate = false, bool mirror = false,
            int rollSelected = 0, bool chainMarks = false, bool barcodeGraphsQuality = false)
         {
@@ -568,7 +568,7 @@ namespace BrareRel.Implementations
         }
 
         /// <summary>
-        /// Function called on the event for printer bring found
+        /// Function called on the event for a printer being found
         /// </summary>
         private async void OnPrinterFound(object sender, IPrinter e)
         {

@@ -45,7 +45,7 @@ namespace BrareRel.Implementations
         private static List<Printer> _printersModelList = new List<Printer>();
         #endregion
 
-        #region Private Propeties
+        #region Private Properties
         private bool CanSendData { get; set; }
         private string UserID { get; set; }
         /// <summary>
@@ -233,7 +233,7 @@ namespace BrareRel.Implementations
                         IsDurable = false
                     };
 
-                    // If the paper has a durable material, set print parmeters accordingly
+                    // If the paper has a durable material, set print parameters accordingly
                     if (labelObj._instanceLabel.LabelInfo.Material == "Durable")
                     {
                         // Durable material forces High quality regardless of barcodeGraphsQuality.
@@ -245,7 +245,7 @@ namespace BrareRel.Implementations
                     SetContinuousBlackColor(labelObj._instanceLabel);
                     SetBarcodeResolution(labelObj._instanceLabel, printerName);
 
-                    // Update After Print functionalty implementation
+                    // Update After Print functionality implementation
                     var containUpdateAfterPrint = labelObj._instanceLabel.LayoutManager.LabelObjects.OfType<IUpdateAfterPrint>().Count() > 0;
 
                     List<ILabel<ILayoutManager>> labelsToPrint = new List<ILabel<ILayoutManager>>();
@@ -308,14 +308,14 @@ namespace BrareRel.Implementations
                         IsDurable = false
                     };
 
-                    // If the paper has a durable material, set print parmeters accordingly
+                    // If the paper has a durable material, set print parameters accordingly
                     if (labels.FirstOrDefault()._instanceLabel.LabelInfo.Material == "Durable")
                     {
                         prms.IsDurable = true;
                         prms.PrintQuality = EPrintQuality.High;
                     }
 
-                    // Update After Print functionalty implementation
+                    // Update After Print functionality implementation
                     var containUpdateAfterPrint = false;
                     List<ILabel<ILayoutManager>> labelsToPrint = new List<ILabel<ILayoutManager>>();
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace BrareRel.Interfaces
 {
     /// <summary>
-    /// An abstact class definition for labels
+    /// An abstract definition for labels
     /// </summary>
     public interface IDymoLabel
     {
@@ -18,7 +18,7 @@ namespace BrareRel.Interfaces
         byte[] Preview { get; set; }
 
         /// <summary>
-        /// Get the preview of label according with chize parameter
+        /// Get the preview of the label as a PNG image
         /// </summary>
         byte[] GetPreviewLabel();
 
@@ -66,7 +66,7 @@ namespace BrareRel.Interfaces
         IEnumerable<ILabelObject> GetLabelObjects();
 
         /// <summary>
-        /// Get LabelObject based on Label Object name. If does not exists label object retunr 'null'
+        /// Get LabelObject based on Label Object name. If does not exists label object return 'null'
         /// </summary>
         ILabelObject GetLabelObject(string objName);
     }

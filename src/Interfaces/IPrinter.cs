@@ -37,7 +37,7 @@ namespace BrareRel.Interfaces
 
         /// <summary>
         /// Indicates printer Type. Return a string value
-        /// Posibles values: TapePrinter | LabelWriterPrinter
+        /// Possible values: TapePrinter | LabelWriterPrinter
         /// </summary>
         string PrinterType { get; set; }
     }
